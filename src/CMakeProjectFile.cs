@@ -107,7 +107,7 @@ set({0}_gensrc
 # Generated sources must be marked appropriately.
 set_source_files_properties(${{{0}_gensrc}} PROPERTIES GENERATED TRUE)
 set({0}_src
-  ${{{0}_src}}
+  ${{{0}_gensrc}}
   {2}
 )";
 
