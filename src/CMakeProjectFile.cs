@@ -141,6 +141,7 @@ if ($ENV{{JETBRAINS_IDE}})
 endif()";
 
         const string BuildScriptTemplateSh = @"#!/bin/bash
+set -e
 pushd {0}
 {1}
 popd";

@@ -31,12 +31,13 @@ namespace Bee.ProjectGeneration.Tests
 
         static string Read(NPath file) => File.ReadAllText(file.ToString());
 
-        static void Run(string command, string arguments)
+        static int Run(string command, string arguments = "")
         {
-            using var process = Process.Start(new ProcessStartInfo(command, arguments) { RedirectStandardOutput = true });
+            using var process = Process.Start(new ProcessStartInfo(command, arguments) { RedirectStandardOutput = true, RedirectStandardError = true });
             process.StandardOutput.ReadToEnd();
+            process.StandardError.ReadToEnd();
             process.WaitForExit();
-            Assert.Equal(0, process.ExitCode);
+            return process.ExitCode;
         }
 
         [Fact]
@@ -71,8 +72,8 @@ namespace Bee.ProjectGeneration.Tests
 
             // The generated source is still absent: cmake accepts it because it is marked GENERATED.
             var build = root.Combine("cmake-build");
-            Run("cmake", $"-S {output} -B {build} -DCMAKE_BUILD_TYPE=release");
-            Run("cmake", $"--build {build}");
+            Assert.Equal(0, Run("cmake", $"-S {output} -B {build} -DCMAKE_BUILD_TYPE=release"));
+            Assert.Equal(0, Run("cmake", $"--build {build}"));
 
             Assert.Equal("engine release\n", Read(root.Combine("build/engine_release.txt")));
             Assert.False(File.Exists(root.Combine("build/engine_debug.txt").ToString()));
@@ -80,7 +81,7 @@ namespace Bee.ProjectGeneration.Tests
         }
 
         [Fact]
-        public void UndeclaredConfigurationsTakeTheProgramsBestMatch()
+        public void UndeclaredConfigurationsTakeTheProgramsBestMatchAndFailingWrappersFail()
         {
             var root = new NPath(Directory.CreateTempSubdirectory().FullName);
             Paths.ProjectRoot = root;
@@ -92,7 +93,10 @@ namespace Bee.ProjectGeneration.Tests
 
             var list = Read(root.Combine("ide/CMakeLists.txt"));
             Assert.Contains("set(engine_debug_nonlump_defines \"ENGINE=1;ENGINE_DEBUG=1\")", list);
-            Assert.Contains("./jam PlayerIDE -sCONFIG=debug_nonlump", Read(root.Combine("ide/build_scripts/build_wrapper_player_release")));
+            var wrapper = root.Combine("ide/build_scripts/build_wrapper_player_release");
+            Assert.Contains("./jam PlayerIDE -sCONFIG=debug_nonlump", Read(wrapper));
+            // This root has no jam: the wrapper fails, so the IDE's build does too.
+            Assert.NotEqual(0, Run(wrapper.ToString()));
         }
     }
 }
