@@ -42,12 +42,12 @@ namespace Bee.ProjectGeneration
                 .DistinctBy(c => c.IdentifierNoPlatform)
                 .ToList();
 
-            var cmakePlatforms = configurations.Select(x => x.IdentifierNoPlatform).ToList();
+            var cmakeConfigurationTypes = configurations.Select(x => x.IdentifierNoPlatform).ToList();
 
             var targets = NativeProgram.Select(x => new CMakeTarget(x, configurations)).ToList();
 
             var gen = new CMakeFileGenerator();
-            gen.GenProject(cmakePlatforms, targets, Path);
+            gen.GenProject(cmakeConfigurationTypes, targets, Path);
         }
     }
     
