@@ -222,13 +222,13 @@ popd";
             {
                 foreach (var buildCommand in target.BuildCommands)
                 {
-                    var buildScriptTemplate = string.Format((HostPlatform.IsWindows ? BuildScriptTemplateBat : BuildScriptTemplateSh) ,
+                    var buildScriptText = string.Format((HostPlatform.IsWindows ? BuildScriptTemplateBat : BuildScriptTemplateSh) ,
                         target.WorkDir , buildCommand.Value);
 
                     NPath buildScript = path.Combine(TargetToBuildScript(target, buildCommand.Key));
                     if (HostPlatform.IsWindows)
                     {
-                        Backend.Current.AddWriteTextAction(buildScript, buildScriptTemplate);
+                        Backend.Current.AddWriteTextAction(buildScript, buildScriptText);
                     }
                     else
                     {
@@ -236,7 +236,7 @@ popd";
                         // copied into place as executable, so the wrapper can be run directly by
                         // the IDE's build tool.
                         var tempScript = path.Combine("_temp_" + TargetToBuildScript(target , buildCommand.Key));
-                        Backend.Current.AddWriteTextAction(tempScript, buildScriptTemplate);
+                        Backend.Current.AddWriteTextAction(tempScript, buildScriptText);
                         CopyTool.Instance().SetupAndMakeExecutable(buildScript , tempScript);
                     }
 
